@@ -1,0 +1,8 @@
+public enum LevelType
+{
+    Null,
+    ReachEnd,
+    Coins,
+    Skips,
+    Race
+}

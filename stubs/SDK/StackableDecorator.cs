@@ -1,0 +1,2 @@
+// Stand-in for the StackableDecorator inspector add-on: src/ only imports its namespace.
+namespace StackableDecorator { class Imported { } }
