@@ -1,9 +1,42 @@
-// The autopilot of the steer step: holds the screen half that turns the ball toward the road ahead.
+// The autopilot of the steer step: holds the screen half (or nothing) that turns the ball toward the road just ahead.
+using System;
+using System.Linq;
+using Dreamteck.Splines;
 using UnityEngine;
 
 static class Autopilot
 {
     internal static void Steer()
     {
+        Transform ball;
+        float angle;
+        if (StagePlayerController.instance != null) { ball = StagePlayerController.instance.transform; angle = StagePlayerController.instance.rotationAngle; }
+        else if (LevelsPlayerController.instance != null) { ball = LevelsPlayerController.instance.transform; angle = LevelsPlayerController.instance.rotationAngle; }
+        else if (PlayerController.instance != null) { ball = PlayerController.instance.transform; angle = PlayerController.instance.rotationAngle; }
+        else return;
+
+        SplineComputer road;
+        Vector3 from = ball.position;
+        if (Physics.SphereCast(ball.position, 0.3f, Vector3.down, out RaycastHit hit, 200f, LayerMask.GetMask("spline")) && hit.collider.GetComponent<SplineComputer>() is SplineComputer below)
+        {
+            road = below;
+            from = hit.point;
+        }
+        else
+        {
+            road = EngineLoop.allObjects.Where(g => !g.destroyed && g.activeInHierarchy && !g.IsAsset).Select(g => g.GetComponent<SplineComputer>())
+                .Where(s => s != null && s.pointCount > 1).OrderBy(s => (s.EvaluatePosition(s.Project(ball.position)) - ball.position).magnitude).FirstOrDefault();
+            if (road == null) return;
+        }
+        double p = road.Project(from);
+        Vector3 target = road.EvaluatePosition(Math.Min(1.0, p + 4.0 / Math.Max(1f, road.Length())));
+        Vector3 to = target - ball.position;
+        if (new Vector2(to.x, to.z).magnitudeXZ() < 0.5f) return;
+        float desired = (float)(Math.Atan2(to.x, to.z) * 180.0 / Math.PI);
+        float diff = ((desired - angle) % 360f + 540f) % 360f - 180f;
+        if (diff > 3f) Program.Press(Screen.width - 1f);
+        else if (diff < -3f) Program.Press(0f);
     }
+
+    static float magnitudeXZ(this Vector2 v) => (float)Math.Sqrt(v.x * v.x + v.y * v.y);
 }

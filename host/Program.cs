@@ -31,7 +31,7 @@ public static class Program
             }
         }
         Scenes.Register();
-        Boot();
+        EngineLoop.Build(Boot);
         int at = 0;
         if (rest.Count > 0 && !Steps.Contains(rest[0]))
         {

@@ -1,14 +1,327 @@
-// The scene builders: what each scene holds, made as a scene file would make it.
+// The scene builders: what each scene holds (scripts with their inspector fields, UI, buttons wired as a scene wires them, and the prefabs).
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Dreamteck.Splines;
 using UnityEngine;
+using UnityEngine.UI;
 
 static class Scenes
 {
+    static readonly Type[] UiTypes = { typeof(GameObject), typeof(Text), typeof(Image), typeof(Slider), typeof(RectTransform), typeof(Button), typeof(CanvasGroup), typeof(ParticleSystem), typeof(ScrollRect), typeof(Transform) };
+    static Transform canvas;
+
     internal static void Register()
     {
+        EngineLoop.sceneBuilders["StagesPlayScene"] = StagesPlayScene;
+        EngineLoop.sceneBuilders["LevelPlayScene"] = LevelPlayScene;
+        EngineLoop.sceneBuilders["Demos"] = Demos;
     }
 
     internal static void ReportScore()
     {
+        if (StageGameManager.instance != null) Console.WriteLine("score: " + StageGameManager.instance.score);
+    }
+
+    // ---- helpers
+
+    static GameObject Obj(string name, Transform parent = null, bool asset = false)
+    {
+        var g = new GameObject(name) { isAsset = asset };
+        if (parent != null) g.transform.SetParent(parent, false);
+        return g;
+    }
+
+    static GameObject Inactive(string name, Transform parent)
+    {
+        var g = Obj(name, parent);
+        g.SetActive(false);
+        return g;
+    }
+
+    static Material Mat(string name, Color c)
+    {
+        var m = new Material { name = name };
+        m.color = c;
+        return m;
+    }
+
+    static Button Button(string name, Transform parent, Action onClick)
+    {
+        var g = Obj(name, parent ?? canvas);
+        g.AddComponent<Image>();
+        var b = g.AddComponent<Button>();
+        b.onClick.Add(onClick);
+        return b;
+    }
+
+    /// <summary>Gives every empty UI, object and particle field of the script a fresh object named after the field.</summary>
+    static void Fill(Component script)
+    {
+        foreach (var f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+        {
+            if (!UiTypes.Contains(f.FieldType) || f.GetValue(script) as UnityEngine.Object != null) continue;
+            var g = Obj(f.Name, canvas);
+            if (f.FieldType == typeof(GameObject)) f.SetValue(script, g);
+            else if (f.FieldType == typeof(Transform)) f.SetValue(script, g.transform);
+            else
+            {
+                if (f.FieldType == typeof(Button)) g.AddComponent<Image>();
+                f.SetValue(script, g.AddComponent(f.FieldType));
+            }
+        }
+    }
+
+    static GameObject Canvas()
+    {
+        var c = Obj("Canvas");
+        c.AddComponent<RectTransform>();
+        canvas = c.transform;
+        return c;
+    }
+
+    static List<Color> Colors => new List<Color> { new Color(0.9f, 0.4f, 0.5f), new Color(0.3f, 0.6f, 0.9f), new Color(0.5f, 0.8f, 0.4f) };
+
+    /// <summary>A camera pivot that follows the ball, with the camera itself below it.</summary>
+    static GameObject CameraRig(out CameraShake shaker, out Skybox skybox)
+    {
+        var pivot = Obj("CameraPivot");
+        var cam = Obj("Main Camera", pivot.transform);
+        cam.tag = "MainCamera";
+        cam.transform.localPosition = new Vector3(0f, 6f, -8f);
+        cam.AddComponent<Camera>();
+        shaker = cam.AddComponent<CameraShake>();
+        cam.AddComponent<CameraFloater>();
+        skybox = cam.AddComponent<Skybox>();
+        return pivot;
+    }
+
+    /// <summary>The ball: the controller with its rigidbody and sphere, the visible sphere beside it.</summary>
+    static GameObject Ball<T>(Vector3 at, out T controller) where T : Component
+    {
+        var ball = Obj("Player");
+        ball.transform.position = at;
+        ball.AddComponent<Rigidbody>();
+        ball.AddComponent<SphereCollider>().radius = 0.5f;
+        controller = ball.AddComponent<T>();
+        var sphere = Obj("PlayerSphere");
+        sphere.AddComponent<MeshRenderer>().sharedMaterial = Mat("Ball", Color.white);
+        typeof(T).GetField("playerSphere").SetValue(controller, sphere);
+        Fill(controller);
+        return ball;
+    }
+
+    static GameObject BallPrefab()
+    {
+        var prefab = Obj("DefaultBallPrefab", null, true);
+        prefab.AddComponent<MeshRenderer>().sharedMaterial = Mat("Ball", Color.white);
+        return prefab;
+    }
+
+    static void SkinsAndAssets()
+    {
+        Resources.assets["Balls/DefaultBallPrefab"] = BallPrefab();
+    }
+
+    static void SkinMenu(Transform parent)
+    {
+        var root = Obj("SkinMenu", parent);
+        var menu = root.AddComponent<SkinMenuController>();
+        var group = Obj("SkinMenuGroup", root.transform);
+        menu.menuGroup = group.AddComponent<CanvasGroup>();
+        var content = Obj("SkinContent", group.transform);
+        menu.scrollContent = content.AddComponent<RectTransform>();
+        content.AddComponent<HorizontalLayoutGroup>();
+        var prefab = Obj("SkinButton", null, true);
+        prefab.AddComponent<Image>();
+        prefab.AddComponent<Button>();
+        var skin = prefab.AddComponent<SkinButton>();
+        skin.lockImg = Obj("Lock", prefab.transform);
+        skin.selectedImg = Obj("Selected", prefab.transform);
+        skin.newImg = Obj("New", prefab.transform);
+        menu.skinButtonPrefab = prefab;
+        menu.popup = Inactive("Popup", canvas);
+        menu.popup.AddComponent<CanvasGroup>();
+        menu.popupUseButton = Button("PopupUse", menu.popup.transform, menu.PopupUse);
+        menu.popupOkButton = Button("PopupOk", menu.popup.transform, menu.HidePopup);
+        menu.useButton = Button("Use", group.transform, menu.Use).gameObject;
+        menu.buyButton = Button("Buy", group.transform, menu.Buy).gameObject;
+        menu.buyPremiumButton = Button("BuyPremium", group.transform, menu.BuyPremium).gameObject;
+        menu.ballButton = Button("Balls", group.transform, menu.ChangeToBallsMenu);
+        menu.roadButton = Button("Roads", group.transform, menu.ChangeToRoadMenu);
+        menu.gateButton = Button("Gates", group.transform, menu.ChangeToGateMenu);
+        Button("SkinsClose", group.transform, menu.Hide);
+        Button("Skins", parent, menu.Show);
+        Fill(menu);
+    }
+
+    static void LevelMenu(Transform parent, bool current)
+    {
+        var root = Obj("LevelMenu", parent);
+        var menu = root.AddComponent<LevelMenuController>();
+        var group = Obj("LevelMenuGroup", root.transform);
+        menu.menuGroup = group.AddComponent<CanvasGroup>();
+        var scroll = Obj("LevelScroll", group.transform);
+        menu.scrollRect = scroll.AddComponent<ScrollRect>();
+        var content = Obj("LevelContent", scroll.transform);
+        menu.scrollContent = content.AddComponent<RectTransform>();
+        content.AddComponent<HorizontalLayoutGroup>();
+        var prefab = Obj("LevelButton", null, true);
+        prefab.AddComponent<Image>();
+        prefab.AddComponent<Button>();
+        var lb = prefab.AddComponent<LevelButton>();
+        lb.completedSprite = new Sprite { name = "Completed" };
+        lb.notCompletedSprite = new Sprite { name = "NotCompleted" };
+        lb.newImg = Obj("New", prefab.transform);
+        lb.completedImg = Obj("Completed", prefab.transform);
+        lb.leveNumberText = Obj("Number", prefab.transform).AddComponent<Text>();
+        menu.levelButtonPrefab = prefab;
+        menu.playButton = Button("PlayLevel", group.transform, menu.PlayLevel).gameObject;
+        Button("LevelsClose", group.transform, menu.Hide);
+        menu.levelButtonParent = Obj("LevelButtonParent", parent);
+        menu.levelMenuButton = Button("Levels", menu.levelButtonParent.transform, current ? menu.ShowCurrentLevel : menu.Show).image;
+        Fill(menu);
+    }
+
+    static void Animations(Transform parent)
+    {
+        parent.gameObject.AddComponent<TextureScroll>();
+        var colors = Obj("ColorTweener", parent);
+        colors.AddComponent<Image>();
+        colors.AddComponent<ColorTweener>().colors = Colors;
+        var alternator = Obj("ImageAlternator", parent);
+        alternator.AddComponent<Image>();
+        var alt = alternator.AddComponent<ImageAlternator>();
+        alt.sprites = new List<Sprite> { new Sprite { name = "Frame1" }, new Sprite { name = "Frame2" } };
+        alt.timeBetweenImages = 0.5f;
+        var scroll = Obj("ImageScroll", parent).AddComponent<ImageScroll>();
+        scroll.ScrollRate = 50f;
+        Fill(scroll);
+        var shine = Obj("Shine", parent);
+        shine.AddComponent<RectTransform>();
+        shine.AddComponent<ShineAnimate>();
+        var stats = Obj("LiveStats", parent).AddComponent<LiveStats>();
+        Fill(stats);
+        Obj("AndroidEnabler", parent).AddComponent<AndroidEnabler>();
+        Obj("AndroidDisabler", parent).AddComponent<AndroidDisabler>();
+        Inactive("AndroidPrivacy", parent).AddComponent<AndroidPrivacyEnabler>();
+        var buttons = Obj("ButtonManager", parent).AddComponent<ButtonManager>();
+        Fill(buttons);
+    }
+
+    static SkinMatController SkinMats(Transform parent)
+    {
+        var mats = Obj("SkinMatController", parent).AddComponent<SkinMatController>();
+        mats.materials = new List<Material> { Mat("RoadSide", Color.white) };
+        mats.glassMat = Mat("GlassShared", Color.white);
+        return mats;
+    }
+
+    static GameObject CoinPrefab()
+    {
+        var coin = Obj("Coin", null, true);
+        coin.tag = "Currency";
+        var trigger = coin.AddComponent<SphereCollider>();
+        trigger.isTrigger = true;
+        trigger.radius = 1f;
+        var spin = coin.AddComponent<CurrencySpin>();
+        spin.VisualParent = Obj("Visual", coin.transform);
+        spin.Particles = Obj("Particles", coin.transform);
+        return coin;
+    }
+
+    // ---- scenes
+
+    static void StagesPlayScene()
+    {
+        SkinsAndAssets();
+        var ui = Canvas();
+        var ball = Ball(new Vector3(0f, -1.2f, 1f), out StagePlayerController player);
+        var rig = CameraRig(out var shaker, out var skybox);
+        var cameraController = rig.AddComponent<StageCameraController>();
+        cameraController.trackedObj = player;
+        cameraController.shaker = shaker;
+        cameraController.skybox = skybox;
+        cameraController.bgColors = Colors;
+        cameraController.bgExposures = new List<float> { 1f, 1.2f, 0.8f };
+        Obj("FeverManager").AddComponent<FeverManager>();
+
+        var gate = Obj("Goal", null, true);
+        gate.tag = "LevelGoal";
+        gate.AddComponent<MeshRenderer>();
+        gate.AddComponent<BoxCollider>().size = new Vector3(8f, 0.3f, 8f);
+
+        var chunk = Obj("SplineChunk", null, true);
+        chunk.layer = LayerMask.NameToLayer("spline");
+        var sc = chunk.AddComponent<SplineComputer>();
+        chunk.AddComponent<ExtrudeMesh>();
+        var renderer = chunk.AddComponent<MeshRenderer>();
+        renderer.sharedMaterial = Mat("Road", Color.white);
+        chunk.AddComponent<MeshCollider>();
+        var materials = chunk.AddComponent<MaterialController>();
+        materials.materials = Colors.Select((c, i) => Mat("Road" + i, c)).ToList();
+        materials.mr = renderer;
+        var road = chunk.AddComponent<StageSplineController>();
+        road.sc = sc;
+        road.mc = materials;
+        road.glass = gate;
+        road.coin = CoinPrefab();
+
+        var manager = Obj("StageGameManager").AddComponent<StageGameManager>();
+        manager.player = ball;
+        manager.splineChunk = chunk;
+        manager.matController = SkinMats(ui.transform);
+        manager.currencyDisplay = Obj("CurrencyDisplay", ui.transform).AddComponent<RectTransform>();
+        manager.currencyDisplay.gameObject.AddComponent<Text>();
+        manager.tutorial = Obj("Tutorial", ui.transform);
+        Button("Play", manager.tutorial.transform, manager.StartGame);
+        manager.StartGameLoadSpinner = Obj("StartGameLoadSpinner", ui.transform);
+        manager.StartGameLoadSpinner.AddComponent<RectTransform>();
+        manager.StartGameLoadSpinner.AddComponent<LoadSpinner>();
+        manager.StartGameText = Obj("StartGameText", ui.transform);
+        manager.StartGameText.AddComponent<Text>();
+        manager.StartGameText.AddComponent<LocalizedText>().key = "tap_to_play";
+        manager.gameOverPopup = Inactive("GameOverPopup", ui.transform);
+        Button("Retry", manager.gameOverPopup.transform, manager.Retry);
+        manager.continuePrompt = Inactive("ContinuePrompt", manager.gameOverPopup.transform);
+        var countdown = manager.continuePrompt.AddComponent<ContinueButtonAnimator>();
+        countdown.button = Button("Continue", manager.continuePrompt.transform, manager.Continue).gameObject;
+        Fill(countdown);
+        manager.continueOverlay = Inactive("ContinueOverlay", ui.transform);
+        Button("ContinueGame", manager.continueOverlay.transform, manager.ContinueGame);
+        manager.winPopup = Inactive("WinPopup", ui.transform);
+        Button("NextStage", manager.winPopup.transform, manager.ContinueWin);
+        Button("Leaderboard", ui.transform, manager.Leaderboard);
+        var removeAds = Obj("RemoveAdsButton", ui.transform);
+        var ads = removeAds.AddComponent<RemoveAds>();
+        removeAds.AddComponent<Image>();
+        removeAds.AddComponent<Button>().onClick.Add(ads.PurchaseRemoveAds);
+        Button("RestorePurchases", ui.transform, ads.RestoreTransactions);
+        manager.removeAdsButton = removeAds;
+        Fill(manager);
+
+        var mode = Obj("GameModeManager").AddComponent<GameModeManager>();
+        mode.toggleGameModeButton = Button("GameMode", ui.transform, mode.ToggleGameMode).gameObject;
+        SkinMenu(ui.transform);
+        LevelMenu(ui.transform, false);
+        Animations(ui.transform);
+    }
+
+    static void LevelPlayScene()
+    {
+        throw new NotImplementedException();
+    }
+
+    static void Demos()
+    {
+        var cubeA = Obj("CubeA");
+        var cubeB = Obj("CubeB");
+        var basics = Obj("Basics").AddComponent<Basics>();
+        basics.cubeA = cubeA.transform;
+        basics.cubeB = cubeB.transform;
+        var target = Obj("SequenceCube");
+        Obj("Sequences").AddComponent<Sequences>().target = target.transform;
+        Obj("HapticDemo").AddComponent<iOSHapticFeedbackExample>();
     }
 }

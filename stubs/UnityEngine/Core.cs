@@ -265,7 +265,7 @@ namespace UnityEngine
             if (c is MonoBehaviour b)
             {
                 behaviours.Add(b);
-                if (!c.gameObject.IsAsset && c.gameObject.activeInHierarchy) Wake(b);
+                if (!building && !c.gameObject.IsAsset && c.gameObject.activeInHierarchy) Wake(b);
             }
         }
 
@@ -277,7 +277,7 @@ namespace UnityEngine
 
         internal static void Activate(GameObject go)
         {
-            if (go.IsAsset) return;
+            if (go.IsAsset || building) return;
             foreach (var b in go.Tree(false).OfType<MonoBehaviour>().ToList()) Wake(b);
         }
 
@@ -398,7 +398,19 @@ namespace UnityEngine
             behaviours.RemoveAll(b => b.destroyed);
             allObjects.RemoveAll(g => g.destroyed);
             activeScene = sceneBuilders.Keys.First(k => string.Equals(k, name, StringComparison.OrdinalIgnoreCase));
-            builder();
+            Build(builder);
+        }
+
+        static bool building;
+
+        /// <summary>Makes a scene's objects as a scene file does: every field is set before the first Awake.</summary>
+        internal static void Build(Action make)
+        {
+            building = true;
+            try { make(); }
+            finally { building = false; }
+            foreach (var b in behaviours.ToList())
+                if (!b.awoken && !b.destroyed && b.gameObject.activeInHierarchy && !b.gameObject.IsAsset) Wake(b);
         }
     }
 }

@@ -262,8 +262,11 @@ namespace UnityEngine
 
     public class Canvas
     {
-        internal static Action layout;
-        public static void ForceUpdateCanvases() => layout?.Invoke();
+        public static void ForceUpdateCanvases()
+        {
+            foreach (var g in EngineLoop.allObjects.ToArray())
+                if (!g.destroyed && g.activeInHierarchy && !g.IsAsset && g.GetComponent<UI.HorizontalLayoutGroup>() is UI.HorizontalLayoutGroup h) h.Layout();
+        }
     }
 
     public class CanvasGroup : Behaviour

@@ -53,6 +53,8 @@ namespace UnityEngine.UI
     {
         internal const float Spacing = 225f;
 
+        void LateUpdate() => Layout();
+
         internal void Layout()
         {
             var rt = (RectTransform)transform;
