@@ -6,6 +6,9 @@ using UnityEngine;
 
 static class Autopilot
 {
+    static double progress;
+    static SplineComputer lastRoad;
+
     internal static void Steer()
     {
         Transform ball;
@@ -15,21 +18,30 @@ static class Autopilot
         else if (PlayerController.instance != null) { ball = PlayerController.instance.transform; angle = PlayerController.instance.rotationAngle; }
         else return;
 
-        SplineComputer road;
-        Vector3 from = ball.position;
-        if (Physics.SphereCast(ball.position, 0.3f, Vector3.down, out RaycastHit hit, 200f, LayerMask.GetMask("spline")) && hit.collider.GetComponent<SplineComputer>() is SplineComputer below)
+        var roads = EngineLoop.allObjects.Where(g => !g.destroyed && g.activeInHierarchy && !g.IsAsset).Select(g => g.GetComponent<SplineComputer>())
+            .Where(s => s != null && s.pointCount > 1).ToList();
+        Vector3 target = default;
+        if (Physics.SphereCast(ball.position, 0.3f, Vector3.down, out RaycastHit hit, 200f, LayerMask.GetMask("spline")) && hit.collider.GetComponent<SplineComputer>() is SplineComputer road)
         {
-            road = below;
-            from = hit.point;
+            // Above a road: a point a little ahead along it.
+            double p = road.Project(hit.point);
+            if (road != lastRoad) { lastRoad = road; progress = 0; }
+            progress = Math.Max(progress, p);
+            target = road.EvaluatePosition(Math.Min(1.0, p + 4.0 / Math.Max(1f, road.Length())));
         }
         else
         {
-            road = EngineLoop.allObjects.Where(g => !g.destroyed && g.activeInHierarchy && !g.IsAsset).Select(g => g.GetComponent<SplineComputer>())
-                .Where(s => s != null && s.pointCount > 1).OrderBy(s => (s.EvaluatePosition(s.Project(ball.position)) - ball.position).magnitude).FirstOrDefault();
-            if (road == null) return;
+            // Over nothing: the nearest point, seen from above, of a road below the ball and not behind it.
+            float best = float.PositiveInfinity;
+            foreach (var r in roads)
+                for (int i = r == lastRoad ? (int)(progress * 400) : 0; i <= 400; i++)
+                {
+                    Vector3 q = r.EvaluatePosition(i / 400.0);
+                    float d = new Vector2(q.x - ball.position.x, q.z - ball.position.z).magnitudeXZ();
+                    if (q.y < ball.position.y - 1f && d < best) { best = d; target = q; }
+                }
+            if (float.IsPositiveInfinity(best)) return;
         }
-        double p = road.Project(from);
-        Vector3 target = road.EvaluatePosition(Math.Min(1.0, p + 4.0 / Math.Max(1f, road.Length())));
         Vector3 to = target - ball.position;
         if (new Vector2(to.x, to.z).magnitudeXZ() < 0.5f) return;
         float desired = (float)(Math.Atan2(to.x, to.z) * 180.0 / Math.PI);

@@ -23,6 +23,7 @@ public static class Program
                 case "--data": Application.persistentDataPath = args[++i]; break;
                 case "--language": Application.systemLanguage = Enum.Parse<SystemLanguage>(args[++i], true); break;
                 case "--device": SystemInfo.deviceModel = args[++i]; break;
+                case "--seed": UnityEngine.Random.rng = new System.Random(int.Parse(args[++i])); break;
                 case "--screen":
                     var wh = args[++i].Split('x');
                     Screen.width = int.Parse(wh[0]); Screen.height = int.Parse(wh[1]);
