@@ -9,7 +9,7 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    static readonly string[] Steps = { "tap", "steer", "hold", "wait", "drag" };
+    static readonly string[] Steps = { "tap", "steer", "hold", "wait", "drag", "show" };
 
     public static int Main(string[] args)
     {
@@ -57,6 +57,7 @@ public static class Program
                     break;
                 case "steer": Seconds(float.Parse(arg), Autopilot.Steer); break;
                 case "drag": Drag(int.Parse(arg)); break;
+                case "show": Show(arg); break;
                 default: Console.Error.WriteLine("unknown step " + step + "; steps: " + string.Join(", ", Steps)); return 2;
             }
         }
@@ -132,6 +133,13 @@ public static class Program
         Frames(30);
     }
 
+    /// <summary>Prints the text of the active object of that name.</summary>
+    static void Show(string name)
+    {
+        var text = EngineLoop.allObjects.Where(g => !g.destroyed && g.name == name && g.activeInHierarchy).Select(g => g.GetComponent<Text>()).FirstOrDefault(t => t != null);
+        Console.WriteLine(name + ": " + (text == null ? "(none)" : text.text));
+    }
+
     static int childCount(this Transform t) => t.children.Count(c => c.gameObject.activeSelf);
 
     static void Report()
@@ -139,6 +147,8 @@ public static class Program
         Console.WriteLine("== state");
         Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
         Scenes.ReportScore();
+        foreach (var floater in EngineLoop.allObjects.Where(g => !g.destroyed).Select(g => g.GetComponent<CameraFloater>()).Where(f => f != null))
+            Console.WriteLine("camera roll: " + floater.transform.localRotation.eulerAngles.z.ToString("F1"));
         Console.WriteLine("stage: " + DataManager.GetStage());
         Console.WriteLine("games played: " + DataManager.GetGamesPlayed());
         Console.WriteLine("levels completed: " + LevelManager.instance.GetNumberCompleted() + "/" + LevelManager.instance.GetAllLevels().Count);

@@ -22,6 +22,8 @@ static class Scenes
     internal static void ReportScore()
     {
         if (StageGameManager.instance != null) Console.WriteLine("score: " + StageGameManager.instance.score);
+        if (LevelsGameManager.instance != null)
+            Console.WriteLine("level: " + LevelManager.instance.GetCurrentLevel().id + (LevelsGameManager.instance.winPopup.activeSelf ? " won" : LevelsGameManager.instance.gameOverPopup.activeSelf ? " lost" : ""));
     }
 
     // ---- helpers
@@ -308,9 +310,97 @@ static class Scenes
         Animations(ui.transform);
     }
 
+    /// <summary>A road piece: a spline on layer "spline" with its surface, renderer and collider.</summary>
+    static GameObject Road(string name, Transform parent, params Vector3[] at)
+    {
+        var road = Obj(name, parent, parent == null);
+        road.layer = LayerMask.NameToLayer("spline");
+        var sc = road.AddComponent<SplineComputer>();
+        road.AddComponent<ExtrudeMesh>().scale = new Vector2(3.9f, 0.3f);
+        road.AddComponent<MeshRenderer>().sharedMaterial = Mat("Road", Color.white);
+        road.AddComponent<MeshCollider>();
+        sc.SetPoints(at.Select(p => new SplinePoint(p)).ToArray(), SplineComputer.Space.World);
+        return road;
+    }
+
+    /// <summary>The layout that stands in for every level prefab: four roads down with three gaps to skip, cubes, an obstacle, a timed piece, the goal and a racing opponent.</summary>
+    static GameObject LevelLayout()
+    {
+        var level = Obj("Level", null, true);
+        for (int i = 0; i < 4; i++)
+        {
+            float y = -2f - i * 10f, z = i * 40f;
+            Road("Road" + i, level.transform, new Vector3(0f, y, z), new Vector3(0f, y - 2f, z + 20f), new Vector3(0f, y - 4f, z + 40f));
+        }
+        for (int i = 0; i < 32; i++)
+        {
+            int road = i / 8;
+            float z = road * 40f + 8f + (i % 8) * 4f;
+            var coin = Obj("Cube" + i, level.transform);
+            coin.tag = "Coin";
+            coin.transform.position = new Vector3(0f, -2f - road * 10f - (z - road * 40f) / 10f + 0.8f, z);
+            coin.AddComponent<MeshRenderer>();
+            coin.AddComponent<SphereCollider>().isTrigger = true;
+            coin.AddComponent<CoinSpin>();
+        }
+        var obstacle = Obj("Obstacle", level.transform);
+        obstacle.tag = "Obstacle";
+        obstacle.transform.position = new Vector3(12f, -8f, 50f);
+        obstacle.AddComponent<MeshRenderer>();
+        obstacle.AddComponent<BoxCollider>();
+        obstacle.AddComponent<LevelObstacle>();
+        Road("TimedPiece", level.transform, new Vector3(20f, -10f, 60f), new Vector3(20f, -12f, 80f)).AddComponent<TimedToggleSpline>();
+        var goal = Obj("Goal", level.transform);
+        goal.tag = "LevelGoal";
+        goal.transform.position = new Vector3(0f, -35f, 158f);
+        goal.AddComponent<MeshRenderer>();
+        goal.AddComponent<BoxCollider>().size = new Vector3(10f, 6f, 0.5f);
+        var opponentRoad = Road("OpponentRoad", level.transform, new Vector3(30f, -2f, 0f), new Vector3(30f, -20f, 80f), new Vector3(30f, -36f, 160f));
+        var opponent = Obj("Opponent", level.transform);
+        var follower = opponent.AddComponent<SplineFollower>();
+        follower.spline = opponentRoad.GetComponent<SplineComputer>();
+        follower.followSpeed = 12f;
+        return level;
+    }
+
     static void LevelPlayScene()
     {
-        throw new NotImplementedException();
+        SkinsAndAssets();
+        var layout = LevelLayout();
+        foreach (var level in LevelManager.instance.GetAllLevels()) Resources.assets["Levels/" + level.id] = layout;
+        var ui = Canvas();
+        var ball = Ball(new Vector3(0f, -1.2f, 1f), out LevelsPlayerController player);
+        var expansion = Obj("CoinExpansion", null, true);
+        expansion.AddComponent<MeshRenderer>();
+        player.coinExpansion = expansion;
+        var ring = Obj("CollectRing");
+        ring.AddComponent<SpriteRenderer>();
+        player.collectRing = ring.AddComponent<LevelsRingAnimate>();
+        player.collectRing.duration = 0.3f;
+        player.collectRing.size = 2f;
+        player.scoreText.AddComponent<Text>();
+        var rig = CameraRig(out var shaker, out var skybox);
+        var cameraController = rig.AddComponent<LevelsCameraController>();
+        cameraController.trackedObj = player;
+        cameraController.shaker = shaker;
+        cameraController.skybox = skybox;
+        cameraController.bgColors = Colors;
+        cameraController.bgExposures = new List<float> { 1f, 1.2f, 0.8f };
+
+        var manager = Obj("LevelsGameManager").AddComponent<LevelsGameManager>();
+        manager.player = ball;
+        manager.floater = rig.GetComponentInChildren<CameraFloater>();
+        manager.matController = SkinMats(ui.transform);
+        manager.tutorial = Obj("Tutorial", ui.transform);
+        Button("Play", manager.tutorial.transform, manager.StartGame);
+        manager.gameOverPopup = Inactive("GameOverPopup", ui.transform);
+        Button("Retry", manager.gameOverPopup.transform, manager.Retry);
+        manager.winPopup = Inactive("WinPopup", ui.transform);
+        manager.winPopup.AddComponent<RectTransform>();
+        manager.winPopup.AddComponent<LevelsWinAnimator>();
+        Button("Continue", manager.winPopup.transform, manager.Continue);
+        Fill(manager);
+        LevelMenu(ui.transform, true);
     }
 
     static void Demos()

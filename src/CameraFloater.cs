@@ -20,11 +20,17 @@ public class CameraFloater : MonoBehaviour {
     
 	// Update is called once per frame
 	void Update () {
+		// The running scene's ball: a destroyed controller compares equal to null.
+		int movementCode = PlayerController.MovementCode;
+		if(StagePlayerController.instance != null)
+			movementCode = StagePlayerController.MovementCode;
+		else if(LevelsPlayerController.instance != null)
+			movementCode = LevelsPlayerController.MovementCode;
 		// Code 1 banks to +6 degrees, code 2 to -6, anything else levels out, each smoothed over
 		// about 0.1 s.
-		if(PlayerController.MovementCode == 1){
+		if(movementCode == 1){
 			zRot = Mathf.SmoothDamp(zRot, 6f, ref velocity, 0.1f);
-		}else if(PlayerController.MovementCode == 2){
+		}else if(movementCode == 2){
 			zRot = Mathf.SmoothDamp(zRot, -6f, ref velocity, 0.1f);
 		}else
 			zRot = Mathf.SmoothDamp(zRot, 0f, ref velocity, 0.1f);

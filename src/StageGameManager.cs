@@ -451,7 +451,7 @@ public class StageGameManager : MonoBehaviour
         hasCalledAnalytics = true;
         // The run's currency is saved every time the game ends, whether or not the report was
         // already sent.
-        DataManager.SetCurrency(Currency);
+        DataManager.SetCurrency(GameManager.Currency);
     }
 
 
@@ -553,7 +553,7 @@ public class StageGameManager : MonoBehaviour
 
          if (ABTestManager.TestingCurrency)
         {
-            currencyDisplayText.text = Currency.ToString();
+            currencyDisplayText.text = GameManager.Currency.ToString();
         }
 
         	// Progress updates only while the player is alive, so the bar stays at the death point
@@ -585,7 +585,7 @@ public class StageGameManager : MonoBehaviour
             ChallengeManager.EndRound(1);
         }
         hasCalledAnalytics = true;
-        DataManager.SetCurrency(Currency);
+        DataManager.SetCurrency(GameManager.Currency);
 
         // Only a win advances the saved stage, and Awake reads it to pick the difficulty of the
         // next load.
@@ -618,7 +618,7 @@ public class StageGameManager : MonoBehaviour
 
     public void AddCurrencyPickup(int amt)
     {
-        Currency += amt;
+        GameManager.Currency += amt;
     }
     private bool isGap = false;
 }

@@ -355,7 +355,11 @@ namespace UnityEngine
         static void Each(string message)
         {
             foreach (var b in behaviours.ToList())
-                if (Live(b)) Send(b, message);
+                if (Live(b))
+                {
+                    if (!b.started) { b.started = true; Send(b, "Start"); }
+                    Send(b, message);
+                }
         }
 
         /// <summary>Runs one frame: Start, fixed steps, Update, LateUpdate, OnGUI, destroys, scene load.</summary>
