@@ -64,7 +64,7 @@ static class Scenes
         foreach (var f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
         {
             if (!UiTypes.Contains(f.FieldType) || f.GetValue(script) as UnityEngine.Object != null) continue;
-            var g = Obj(f.Name, canvas);
+            var g = Obj(script.GetType().Name + "." + f.Name, canvas);
             if (f.FieldType == typeof(GameObject)) f.SetValue(script, g);
             else if (f.FieldType == typeof(Transform)) f.SetValue(script, g.transform);
             else

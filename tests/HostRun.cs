@@ -11,6 +11,13 @@ class HostRun
 
     public HostRun() => Data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 
+    /// <summary>A save folder that starts with these PlayerPrefs, as a JSON object's body.</summary>
+    public HostRun(string prefs) : this()
+    {
+        Directory.CreateDirectory(Data);
+        File.WriteAllText(Path.Combine(Data, "PlayerPrefs.json"), "{" + prefs + "}");
+    }
+
     public HostRun Run(params string[] args)
     {
         var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
