@@ -36,9 +36,13 @@ public static class Program
         int at = 0;
         if (rest.Count > 0 && !Steps.Contains(rest[0]))
         {
+            if (!EngineLoop.sceneBuilders.ContainsKey(rest[0]))
+            {
+                Console.Error.WriteLine("unknown scene " + rest[0] + "; scenes: " + string.Join(", ", EngineLoop.sceneBuilders.Keys));
+                return 2;
+            }
             SceneManager.LoadScene(rest[0]);
-            try { EngineLoop.LoadNow(); }
-            catch (ArgumentException e) { Console.Error.WriteLine(e.Message); return 2; }
+            EngineLoop.LoadNow();
             at = 1;
         }
         Frames(1);

@@ -395,7 +395,11 @@ namespace UnityEngine
             string name = pendingScene;
             pendingScene = null;
             if (!sceneBuilders.TryGetValue(name, out var builder))
-                throw new ArgumentException("unknown scene " + name + "; scenes: " + string.Join(", ", sceneBuilders.Keys));
+            {
+                // As the engine does with a scene that is not in the build: an error, and the scene stays.
+                Debug.LogError("Scene '" + name + "' couldn't be loaded; scenes: " + string.Join(", ", sceneBuilders.Keys));
+                return;
+            }
             foreach (var g in allObjects.ToList())
                 if (!g.destroyed && !g.IsAsset && g.transform.parent is null && !g.kept) DestroyNow(g);
             destroys.RemoveAll(d => d.obj.destroyed);
