@@ -7,6 +7,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 public static class Program
 {
     static readonly string[] Steps = { "tap", "steer", "hold", "wait", "drag", "show" };
@@ -71,7 +73,7 @@ public static class Program
     }
 
     /// <summary>The objects a boot scene holds, kept across scene loads, in the order their Start calls need.</summary>
-    static void Boot()
+    internal static void Boot()
     {
         var boot = new GameObject("Boot");
         UnityEngine.Object.DontDestroyOnLoad(boot);
