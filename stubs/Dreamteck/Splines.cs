@@ -16,7 +16,7 @@ namespace Dreamteck.Splines
     public class SplineResult
     {
         public Vector3 position;
-        public Vector3 direction, normal = Vector3.up;
+        internal Vector3 direction, normal = Vector3.up;
         public float size = 1f;
         public Quaternion rotation => direction == Vector3.zero ? Quaternion.identity : Quaternion.LookRotation(direction, normal);
     }
