@@ -5,6 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Rules of the stage road, in this process: the game's own generator and chunk, on the engine stand-in.</summary>
+[Collection("InProcess")]
 public class RoadTests
 {
     [Fact]

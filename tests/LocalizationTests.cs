@@ -1,0 +1,26 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[Collection("InProcess")]
+public class LocalizationTests
+{
+    [Fact]
+    public void AMissingKeyShowsThePlaceholderAndAnUnknownCodeReadsEnglish()
+    {
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-loc-" + Guid.NewGuid().ToString("N"));
+        if (LocalizationManager.instance == null) new GameObject("Localization").AddComponent<LocalizationManager>();
+        var loc = LocalizationManager.instance;
+
+        loc.LoadLocalizedText("de");
+        Assert.Equal("Localized text not found - de", loc.GetLocalizedValue("no_such_key"));
+        Assert.Equal("Sammle X Würfel", loc.GetLocalizedValue("collect_level"));
+
+        loc.LoadLocalizedText("xx");
+        Assert.Equal("Collect X cubes", loc.GetLocalizedValue("collect_level"));
+        Assert.Equal("NotoSans-Medium", loc.GetFontName());
+        loc.LoadLocalizedText("jap");
+        Assert.Equal("NotoSansCJKjp-Regular", loc.GetFontName());
+    }
+}
