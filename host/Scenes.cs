@@ -15,6 +15,7 @@ static class Scenes
     internal static void Register()
     {
         EngineLoop.sceneBuilders["StagesPlayScene"] = StagesPlayScene;
+        EngineLoop.sceneBuilders["PlayScene"] = PlayScene;
         EngineLoop.sceneBuilders["LevelPlayScene"] = LevelPlayScene;
         EngineLoop.sceneBuilders["Demos"] = Demos;
     }
@@ -22,6 +23,7 @@ static class Scenes
     internal static void ReportScore()
     {
         if (StageGameManager.instance != null) Console.WriteLine("score: " + StageGameManager.instance.score);
+        if (GameManager.instance != null) Console.WriteLine("score: " + GameManager.instance.score + ", best: " + PlayerPrefs.GetInt("best"));
         if (LevelsGameManager.instance != null)
             Console.WriteLine("level: " + LevelManager.instance.GetCurrentLevel().id + (LevelsGameManager.instance.winPopup.activeSelf ? " won" : LevelsGameManager.instance.gameOverPopup.activeSelf ? " lost" : ""));
     }
@@ -235,6 +237,70 @@ static class Scenes
 
     // ---- scenes
 
+    /// <summary>A road chunk prefab: spline, surface, renderer, collider on layer "spline", coloured materials, and the chunk script.</summary>
+    static T ChunkPrefab<T>(out SplineComputer sc, out MaterialController materials) where T : Component
+    {
+        var chunk = Obj("SplineChunk", null, true);
+        chunk.layer = LayerMask.NameToLayer("spline");
+        sc = chunk.AddComponent<SplineComputer>();
+        chunk.AddComponent<ExtrudeMesh>();
+        var renderer = chunk.AddComponent<MeshRenderer>();
+        renderer.sharedMaterial = Mat("Road", Color.white);
+        chunk.AddComponent<MeshCollider>();
+        materials = chunk.AddComponent<MaterialController>();
+        materials.materials = Colors.Select((c, i) => Mat("Road" + i, c)).ToList();
+        materials.mr = renderer;
+        return chunk.AddComponent<T>();
+    }
+
+    /// <summary>A numbered gate: tagged BreakableGlass, its number on a TextMesh.</summary>
+    static GameObject GatePrefab(string name)
+    {
+        var gate = Obj(name, null, true);
+        gate.tag = "BreakableGlass";
+        gate.AddComponent<MeshRenderer>();
+        gate.AddComponent<BoxCollider>().size = new Vector3(8f, 0.3f, 8f);
+        var checkpoint = gate.AddComponent<Checkpoint>();
+        checkpoint.numberText = Obj("Number", gate.transform).AddComponent<TextMesh>();
+        checkpoint.perfectZone = Obj("PerfectZone", gate.transform);
+        return gate;
+    }
+
+    /// <summary>The play screens' common parts: start, game over with the continue countdown, revive, remove ads.</summary>
+    static void PlayUi(Transform ui, Component manager, Action start, Action retry, Action resume, Action carryOn)
+    {
+        dynamic m = manager;
+        m.tutorial = Obj("Tutorial", ui);
+        Button("Play", m.tutorial.transform, start);
+        m.StartGameLoadSpinner = Obj("StartGameLoadSpinner", ui);
+        m.StartGameLoadSpinner.AddComponent<RectTransform>();
+        m.StartGameLoadSpinner.AddComponent<LoadSpinner>();
+        m.StartGameText = Obj("StartGameText", ui);
+        m.StartGameText.AddComponent<Text>();
+        m.StartGameText.AddComponent<LocalizedText>().key = "tap_to_play";
+        m.gameOverPopup = Inactive("GameOverPopup", ui);
+        Button("Retry", m.gameOverPopup.transform, retry);
+        m.continuePrompt = Inactive("ContinuePrompt", m.gameOverPopup.transform);
+        var countdown = ((GameObject)m.continuePrompt).AddComponent<ContinueButtonAnimator>();
+        countdown.button = Button("Continue", m.continuePrompt.transform, resume).gameObject;
+        Fill(countdown);
+        m.continueOverlay = Inactive("ContinueOverlay", ui);
+        Button("ContinueGame", m.continueOverlay.transform, carryOn);
+        var removeAds = Obj("RemoveAdsButton", ui);
+        var ads = removeAds.AddComponent<RemoveAds>();
+        removeAds.AddComponent<Image>();
+        removeAds.AddComponent<Button>().onClick.Add(ads.PurchaseRemoveAds);
+        Button("RestorePurchases", ui, ads.RestoreTransactions);
+        m.removeAdsButton = removeAds;
+        Fill(manager);
+
+        var mode = Obj("GameModeManager").AddComponent<GameModeManager>();
+        mode.toggleGameModeButton = Button("GameMode", ui, mode.ToggleGameMode).gameObject;
+        SkinMenu(ui);
+        LevelMenu(ui, false);
+        Animations(ui);
+    }
+
     static void StagesPlayScene()
     {
         SkinsAndAssets();
@@ -253,18 +319,7 @@ static class Scenes
         gate.tag = "LevelGoal";
         gate.AddComponent<MeshRenderer>();
         gate.AddComponent<BoxCollider>().size = new Vector3(8f, 0.3f, 8f);
-
-        var chunk = Obj("SplineChunk", null, true);
-        chunk.layer = LayerMask.NameToLayer("spline");
-        var sc = chunk.AddComponent<SplineComputer>();
-        chunk.AddComponent<ExtrudeMesh>();
-        var renderer = chunk.AddComponent<MeshRenderer>();
-        renderer.sharedMaterial = Mat("Road", Color.white);
-        chunk.AddComponent<MeshCollider>();
-        var materials = chunk.AddComponent<MaterialController>();
-        materials.materials = Colors.Select((c, i) => Mat("Road" + i, c)).ToList();
-        materials.mr = renderer;
-        var road = chunk.AddComponent<StageSplineController>();
+        var road = ChunkPrefab<StageSplineController>(out var sc, out var materials);
         road.sc = sc;
         road.mc = materials;
         road.glass = gate;
@@ -272,42 +327,47 @@ static class Scenes
 
         var manager = Obj("StageGameManager").AddComponent<StageGameManager>();
         manager.player = ball;
-        manager.splineChunk = chunk;
+        manager.splineChunk = road.gameObject;
         manager.matController = SkinMats(ui.transform);
         manager.currencyDisplay = Obj("CurrencyDisplay", ui.transform).AddComponent<RectTransform>();
         manager.currencyDisplay.gameObject.AddComponent<Text>();
-        manager.tutorial = Obj("Tutorial", ui.transform);
-        Button("Play", manager.tutorial.transform, manager.StartGame);
-        manager.StartGameLoadSpinner = Obj("StartGameLoadSpinner", ui.transform);
-        manager.StartGameLoadSpinner.AddComponent<RectTransform>();
-        manager.StartGameLoadSpinner.AddComponent<LoadSpinner>();
-        manager.StartGameText = Obj("StartGameText", ui.transform);
-        manager.StartGameText.AddComponent<Text>();
-        manager.StartGameText.AddComponent<LocalizedText>().key = "tap_to_play";
-        manager.gameOverPopup = Inactive("GameOverPopup", ui.transform);
-        Button("Retry", manager.gameOverPopup.transform, manager.Retry);
-        manager.continuePrompt = Inactive("ContinuePrompt", manager.gameOverPopup.transform);
-        var countdown = manager.continuePrompt.AddComponent<ContinueButtonAnimator>();
-        countdown.button = Button("Continue", manager.continuePrompt.transform, manager.Continue).gameObject;
-        Fill(countdown);
-        manager.continueOverlay = Inactive("ContinueOverlay", ui.transform);
-        Button("ContinueGame", manager.continueOverlay.transform, manager.ContinueGame);
         manager.winPopup = Inactive("WinPopup", ui.transform);
         Button("NextStage", manager.winPopup.transform, manager.ContinueWin);
         Button("Leaderboard", ui.transform, manager.Leaderboard);
-        var removeAds = Obj("RemoveAdsButton", ui.transform);
-        var ads = removeAds.AddComponent<RemoveAds>();
-        removeAds.AddComponent<Image>();
-        removeAds.AddComponent<Button>().onClick.Add(ads.PurchaseRemoveAds);
-        Button("RestorePurchases", ui.transform, ads.RestoreTransactions);
-        manager.removeAdsButton = removeAds;
-        Fill(manager);
+        PlayUi(ui.transform, manager, manager.StartGame, manager.Retry, manager.Continue, manager.ContinueGame);
+    }
 
-        var mode = Obj("GameModeManager").AddComponent<GameModeManager>();
-        mode.toggleGameModeButton = Button("GameMode", ui.transform, mode.ToggleGameMode).gameObject;
-        SkinMenu(ui.transform);
-        LevelMenu(ui.transform, false);
-        Animations(ui.transform);
+    static void PlayScene()
+    {
+        SkinsAndAssets();
+        var ui = Canvas();
+        var ball = Ball(new Vector3(0f, -1.2f, 1f), out PlayerController player);
+        var ring = Obj("Ring");
+        ring.AddComponent<SpriteRenderer>();
+        player.ring = ring.AddComponent<RingAnimate>();
+        player.ring.duration = 0.3f;
+        player.ring.size = 2f;
+        var rig = CameraRig(out var shaker, out var skybox);
+        var cameraController = rig.AddComponent<CameraController>();
+        cameraController.trackedObj = player;
+        cameraController.shaker = shaker;
+        cameraController.skybox = skybox;
+        cameraController.bgColors = Colors;
+        cameraController.bgExposures = new List<float> { 1f, 1.2f, 0.8f };
+        cameraController.feverColor = new Color(1f, 0.5f, 0f);
+        Obj("FeverManager").AddComponent<FeverManager>();
+
+        var road = ChunkPrefab<SplineController>(out var sc, out var materials);
+        road.sc = sc;
+        road.mc = materials;
+        road.glass = GatePrefab("Gate");
+        road.glassMidair = GatePrefab("MidairGate");
+        road.coin = CoinPrefab();
+
+        var manager = Obj("GameManager").AddComponent<GameManager>();
+        manager.player = ball;
+        manager.splineChunk = road.gameObject;
+        PlayUi(ui.transform, manager, manager.StartGame, manager.Retry, manager.Continue, manager.ContinueGame);
     }
 
     /// <summary>A road piece: a spline on layer "spline" with its surface, renderer and collider.</summary>
