@@ -139,11 +139,13 @@ public static class Program
         Frames(30);
     }
 
-    /// <summary>Prints the text of the active object of that name.</summary>
+    /// <summary>Prints the text of the object of that name (an active one first), else whether it is active, where it is and its scale.</summary>
     static void Show(string name)
     {
-        var text = EngineLoop.allObjects.Where(g => !g.destroyed && g.name == name && g.activeInHierarchy).Select(g => g.GetComponent<Text>()).FirstOrDefault(t => t != null);
-        Console.WriteLine(name + ": " + (text == null ? "(none)" : text.text));
+        var go = EngineLoop.allObjects.Where(g => !g.destroyed && !g.IsAsset && g.name == name).OrderBy(g => g.activeInHierarchy ? 0 : 1).FirstOrDefault();
+        if (go == null) Console.WriteLine(name + ": (none)");
+        else if (go.activeInHierarchy && go.GetComponent<Text>() is Text text) Console.WriteLine(name + ": " + text.text);
+        else Console.WriteLine(name + ": " + (go.activeInHierarchy ? "active" : "inactive") + " at " + go.transform.position + " scale " + go.transform.localScale);
     }
 
     static int childCount(this Transform t) => t.children.Count(c => c.gameObject.activeSelf);

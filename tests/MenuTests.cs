@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -59,8 +60,33 @@ public class MenuTests
     [Fact]
     public void TheHapticDemoTriggersFeedbackAndTheTweenDemosMove()
     {
-        var run = new HostRun().Run("Demos", "wait", "2", "tap", "Trigger ImpactLight");
+        var run = new HostRun().Run("Demos", "wait", "0.5", "show", "CubeA", "show", "SequenceCube", "wait", "0.5", "show", "CubeA", "show", "SequenceCube",
+            "tap", "Trigger ImpactLight");
         Assert.Contains("Haptic: ImpactLight", run.Output);
+        Assert.Contains("CubeA: active at (-1.53, 1.53, 0.00)", run.Output);
+        Assert.Contains("CubeA: active at (-2.00, 2.00, 0.00)", run.Output);
+        Assert.Contains("SequenceCube: active at (3.03, 2.00, 0.00) scale (1.00, 0.97, 1.00)", run.Output);
+    }
+
+    [Fact]
+    public void SkipsGiveFeedbackOnlyOnSupportedDevicesWithTheSettingOn()
+    {
+        string[] play = { "--seed", "3", "PlayScene", "wait", "0.2", "tap", "Play", "steer", "20" };
+        Assert.Contains("Haptic: ImpactLight", new HostRun().Run(play).Output);
+        Assert.DoesNotContain("Haptic:", new HostRun().Run(new[] { "--device", "iPhone8,1" }.Concat(play).ToArray()).Output);
+        Assert.DoesNotContain("Haptic:", new HostRun("\"haptic\": 0").Run(play).Output);
+    }
+
+    [Fact]
+    public void ButtonsFollowTheScreenShapeAndTheAndroidObjectsTheirScripts()
+    {
+        string[] show = { "StagesPlayScene", "wait", "0.2", "show", "ButtonManager.tabletButtons", "show", "AndroidEnabler", "show", "AndroidDisabler", "show", "AndroidPrivacy" };
+        var tablet = new HostRun().Run(new[] { "--screen", "1024x768" }.Concat(show).ToArray());
+        Assert.Contains("ButtonManager.tabletButtons: active", tablet.Output);
+        Assert.Contains("AndroidEnabler: active", tablet.Output);
+        Assert.Contains("AndroidDisabler: inactive", tablet.Output);
+        Assert.Contains("AndroidPrivacy: inactive", tablet.Output);
+        Assert.Contains("ButtonManager.tabletButtons: inactive", new HostRun().Run(new[] { "--screen", "1920x1080" }.Concat(show).ToArray()).Output);
     }
 
     [Fact]
