@@ -12,4 +12,34 @@ public class ChallengeTests
         Assert.Contains("host: no button PopupOk", run.Output);
         Assert.Equal("4", run.State("unlocked skins"));
     }
+
+    [Fact]
+    public void ACorruptUnlockFileIsRecheckedFromTheStatsAndGrantedSilently()
+    {
+        var run = new HostRun("\"GamesPlayedTotal\": 2");
+        System.IO.File.WriteAllText(System.IO.Path.Combine(run.Data, "play_2_games.gd"), "not a save file");
+        run.Run("StagesPlayScene", "wait", "0.2");
+        Assert.Contains("ERROR! Loading unlock with ID: play_2_games failed!", run.Output);
+        Assert.DoesNotContain("ChallengeComplete", run.Output);
+        Assert.Equal("4", run.State("unlocked skins"));
+    }
+
+    [Fact]
+    public void TheLoginStreakUnlocksFromTheNextCalendarDay()
+    {
+        string yesterday = System.DateTime.Now.AddDays(-1).ToBinary().ToString();
+        Assert.Equal("4", new HostRun("\"firstlogin\": \"" + yesterday + "\"").Run("wait", "0.1").State("unlocked skins"));
+        string now = System.DateTime.Now.ToBinary().ToString();
+        Assert.Equal("3", new HostRun("\"firstlogin\": \"" + now + "\"").Run("wait", "0.1").State("unlocked skins"));
+    }
+
+    [Fact]
+    public void ALevelsGoalDecidesItsEnd()
+    {
+        string[] Play(string items) => new[] { "--seed", "3", "StagesPlayScene", "tap", "Levels", "wait", "0.5", "drag", items, "tap", "PlayLevel", "wait", "0.5", "tap", "Play", "steer", "20" };
+        Assert.Equal("testlevel-wigglereverse won", new HostRun().Run(Play("3")).State("level"));
+        var lost = new HostRun().Run(Play("11"));
+        Assert.Equal("belrovio-skip2 lost", lost.State("level"));
+        Assert.Equal("0/25", lost.State("levels completed"));
+    }
 }

@@ -9,8 +9,7 @@ public class LocalizationTests
     [Fact]
     public void AMissingKeyShowsThePlaceholderAndAnUnknownCodeReadsEnglish()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-loc-" + Guid.NewGuid().ToString("N"));
-        if (LocalizationManager.instance == null) new GameObject("Localization").AddComponent<LocalizationManager>();
+        InProcess.Boot();
         var loc = LocalizationManager.instance;
 
         loc.LoadLocalizedText("de");
@@ -22,5 +21,6 @@ public class LocalizationTests
         Assert.Equal("NotoSans-Medium", loc.GetFontName());
         loc.LoadLocalizedText("jap");
         Assert.Equal("NotoSansCJKjp-Regular", loc.GetFontName());
+        loc.LoadLocalizedText("en");
     }
 }

@@ -26,9 +26,7 @@ public class RoadTests
     [Fact]
     public void AChunkDescendsTapersAndEndsInTheGateThatTheBallCanLandOn()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-road-" + Guid.NewGuid().ToString("N"));
-        EngineLoop.Build(Program.Boot);
-        EngineLoop.Frame();
+        InProcess.Boot();
         StageDataGenerator.GenerateDifficulty(0);
         StageSplineController.ResetSplineList();
         StageSplineController.Reset();
