@@ -237,7 +237,6 @@ namespace UnityEngine
         internal static string pendingScene;
         internal static Dictionary<string, Action> sceneBuilders = new Dictionary<string, Action>(StringComparer.OrdinalIgnoreCase);
         internal static Action afterFixedStep = Physics.Step;
-        internal static Action afterLateUpdate;
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
         internal static MethodInfo Find(Type t, string message)
@@ -379,7 +378,6 @@ namespace UnityEngine
             }
             Each("Update");
             Each("LateUpdate");
-            afterLateUpdate?.Invoke();
             Each("OnGUI");
             GUI.tapped = null;
             foreach (var d in destroys.ToList())
