@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 /// <summary>Rules of challenges, purchases and levels, called directly on the booted game.</summary>
@@ -46,14 +48,29 @@ public class RuleTests
     [Fact]
     public void PremiumUnlocksOnlyThroughThePurchaseCallback()
     {
-        VoodooSauce.Purchase("twistyroad.spiky");
-        Assert.False(ChallengeManager.GetUnlockIsUnlocked("twistyroad.spiky"));
+        string skin = ChallengeManager.GetBallUnlockables().Find(u => u.type == Unlockable.Challenge.Premium).ID;
+        VoodooSauce.Purchase(skin);
+        Assert.False(ChallengeManager.GetUnlockIsUnlocked(skin));
 
-        Purchaser.Instance.OnPurchaseComplete("twistyroad.spiky");
-        Assert.True(ChallengeManager.GetUnlockIsUnlocked("twistyroad.spiky"));
+        Purchaser.Instance.OnPurchaseComplete(skin);
+        Assert.True(ChallengeManager.GetUnlockIsUnlocked(skin));
+
+        var asked = new AskedIds();
+        VoodooSauce.RegisterPurchaseDelegate(asked);
+        new UnityEngine.GameObject("RemoveAds").AddComponent<RemoveAds>().PurchaseRemoveAds();
+        VoodooSauce.RegisterPurchaseDelegate(Purchaser.Instance);
         Assert.False(VoodooSauce.IsPremium());
-        Purchaser.Instance.OnPurchaseComplete("TwistyRoad.RemoveAds");
+        Purchaser.Instance.OnPurchaseComplete(asked.Ids.Single());
         Assert.True(VoodooSauce.IsPremium());
+    }
+
+    class AskedIds : IPurchaseDelegate
+    {
+        public List<string> Ids = new List<string>();
+        public void OnInitializeSuccess() { }
+        public void OnInitializeFailure(UnityEngine.Purchasing.InitializationFailureReason reason) { }
+        public void OnPurchaseComplete(string productId) => Ids.Add(productId);
+        public void OnPurchaseFailure(string productId, UnityEngine.Purchasing.PurchaseFailureReason reason) => Ids.Add(productId);
     }
 
     [Fact]
