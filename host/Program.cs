@@ -139,13 +139,15 @@ public static class Program
         Frames(30);
     }
 
-    /// <summary>Prints the text of the object of that name (an active one first), else whether it is active, where it is and its scale.</summary>
+    /// <summary>Prints the text (and a text mesh's font and material) of the object of that name (an active one first), else whether it is active, where it is, its scale, rotation and image.</summary>
     static void Show(string name)
     {
         var go = EngineLoop.allObjects.Where(g => !g.destroyed && !g.IsAsset && g.name == name).OrderBy(g => g.activeInHierarchy ? 0 : 1).FirstOrDefault();
         if (go == null) Console.WriteLine(name + ": (none)");
         else if (go.activeInHierarchy && go.GetComponent<Text>() is Text text) Console.WriteLine(name + ": " + text.text);
-        else Console.WriteLine(name + ": " + (go.activeInHierarchy ? "active" : "inactive") + " at " + go.transform.position + " scale " + go.transform.localScale);
+        else if (go.activeInHierarchy && go.GetComponent<TextMesh>() is TextMesh mesh) Console.WriteLine(name + ": " + mesh.text + " (font " + mesh.font?.name + ", material " + go.GetComponent<MeshRenderer>().sharedMaterial?.name + ")");
+        else Console.WriteLine(name + ": " + (go.activeInHierarchy ? "active" : "inactive") + " at " + go.transform.position + " scale " + go.transform.localScale
+            + " rotation " + go.transform.rotation.eulerAngles + (go.GetComponent<Image>()?.sprite is Sprite sprite ? " sprite " + sprite.name : ""));
     }
 
     static int childCount(this Transform t) => t.children.Count(c => c.gameObject.activeSelf);

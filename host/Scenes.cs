@@ -126,6 +126,7 @@ static class Scenes
     static void SkinsAndAssets()
     {
         Resources.assets["Balls/DefaultBallPrefab"] = BallPrefab();
+        foreach (var font in new[] { "", "-jap", "-cht", "-chs" }) Resources.assets["Fonts/NotoFontMat" + font] = new Material { name = "NotoFontMat" + font };
     }
 
     static void SkinMenu(Transform parent)
@@ -272,6 +273,9 @@ static class Scenes
         dynamic m = manager;
         m.tutorial = Obj("Tutorial", ui);
         Button("Play", m.tutorial.transform, start);
+        var logo = Obj("Logo", m.tutorial.transform);
+        logo.AddComponent<Image>();
+        logo.AddComponent<LocalizedImage>().key = "logo";
         m.StartGameLoadSpinner = Obj("StartGameLoadSpinner", ui);
         m.StartGameLoadSpinner.AddComponent<RectTransform>();
         m.StartGameLoadSpinner.AddComponent<LoadSpinner>();
@@ -280,6 +284,11 @@ static class Scenes
         m.StartGameText.AddComponent<LocalizedText>().key = "tap_to_play";
         m.gameOverPopup = Inactive("GameOverPopup", ui);
         Button("Retry", m.gameOverPopup.transform, retry);
+        var title = Obj("GameOverTitle", m.gameOverPopup.transform);
+        title.AddComponent<LocalizedTextMesh>().key = "game_over";
+        var titleText = Obj("ScoreText", title.transform);
+        titleText.AddComponent<TextMesh>();
+        titleText.AddComponent<MeshRenderer>();
         m.continuePrompt = Inactive("ContinuePrompt", m.gameOverPopup.transform);
         var countdown = ((GameObject)m.continuePrompt).AddComponent<ContinueButtonAnimator>();
         countdown.button = Button("Continue", m.continuePrompt.transform, resume).gameObject;
@@ -409,6 +418,10 @@ static class Scenes
         obstacle.AddComponent<MeshRenderer>();
         obstacle.AddComponent<BoxCollider>();
         obstacle.AddComponent<LevelObstacle>();
+        var spinner = Obj("Spinner", level.transform);
+        spinner.transform.position = new Vector3(6f, -4f, 20f);
+        spinner.AddComponent<MeshRenderer>();
+        spinner.AddComponent<Rotator>().rotate = true;
         Road("TimedPiece", level.transform, new Vector3(20f, -10f, 60f), new Vector3(20f, -12f, 80f)).AddComponent<TimedToggleSpline>();
         var goal = Obj("Goal", level.transform);
         goal.tag = "LevelGoal";

@@ -23,4 +23,12 @@ public class LocalizationTests
         Assert.Equal("NotoSansCJKjp-Regular", loc.GetFontName());
         loc.LoadLocalizedText("en");
     }
+
+    [Fact]
+    public void TheGameOverTextMeshAndTheLogoFollowTheLanguage()
+    {
+        var run = new HostRun().Run("--language", "Japanese", "PlayScene", "wait", "0.2", "show", "Logo", "tap", "Play", "wait", "8", "show", "ScoreText");
+        Assert.Contains("ScoreText: ゲームオーバー (font Fonts/NotoSansCJKjp-Regular, material NotoFontMat-jap)", run.Output);
+        Assert.Contains("sprite jap/logo", run.Output);
+    }
 }
