@@ -120,7 +120,8 @@ public static class Program
             .Select(g => g.GetComponent<Button>()).FirstOrDefault(b => b != null);
         if (button != null)
         {
-            if (button.interactable) foreach (var a in button.onClick.ToList()) a();
+            // As the engine does, a handler that throws is logged and the frames go on.
+            if (button.interactable) foreach (var a in button.onClick.ToList()) try { a(); } catch (Exception e) { Debug.LogError(e); }
             else Console.WriteLine("host: button " + name + " is not interactable");
         }
         else if (GUI.shown.Contains(name)) GUI.tapped = name;

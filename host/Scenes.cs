@@ -25,7 +25,7 @@ static class Scenes
         if (StageGameManager.instance != null) Console.WriteLine("score: " + StageGameManager.instance.score);
         if (GameManager.instance != null) Console.WriteLine("score: " + GameManager.instance.score + ", best: " + PlayerPrefs.GetInt("best"));
         if (LevelsGameManager.instance != null)
-            Console.WriteLine("level: " + LevelManager.instance.GetCurrentLevel().id + (LevelsGameManager.instance.winPopup.activeSelf ? " won" : LevelsGameManager.instance.gameOverPopup.activeSelf ? " lost" : ""));
+            Console.WriteLine("level: " + LevelManager.instance.GetCurrentLevel()?.id + (LevelsGameManager.instance.winPopup.activeSelf ? " won" : LevelsGameManager.instance.gameOverPopup.activeSelf ? " lost" : ""));
     }
 
     // ---- helpers
@@ -392,15 +392,16 @@ static class Scenes
         return road;
     }
 
-    /// <summary>The layout that stands in for every level prefab: four roads down with three gaps to skip, cubes, an obstacle, a timed piece, the goal and a racing opponent.</summary>
+    /// <summary>The layout that stands in for every level prefab: four roads down with three gaps to skip, cubes, an obstacle beside the line on the second road, the first road's last quarter a timed piece, the goal and a racing opponent.</summary>
     static GameObject LevelLayout()
     {
         var level = Obj("Level", null, true);
         for (int i = 0; i < 4; i++)
         {
-            float y = -2f - i * 10f, z = i * 40f;
-            Road("Road" + i, level.transform, new Vector3(0f, y, z), new Vector3(0f, y - 2f, z + 20f), new Vector3(0f, y - 4f, z + 40f));
+            float y = -2f - i * 10f, z = i * 40f, end = i == 0 ? 30f : 40f;
+            Road("Road" + i, level.transform, new Vector3(0f, y, z), new Vector3(0f, y - 2f, z + 20f), new Vector3(0f, y - end / 10f, z + end));
         }
+        Road("TimedPiece", level.transform, new Vector3(0f, -5f, 30f), new Vector3(0f, -6f, 40f)).AddComponent<TimedToggleSpline>();
         for (int i = 0; i < 32; i++)
         {
             int road = i / 8;
@@ -414,7 +415,7 @@ static class Scenes
         }
         var obstacle = Obj("Obstacle", level.transform);
         obstacle.tag = "Obstacle";
-        obstacle.transform.position = new Vector3(12f, -8f, 50f);
+        obstacle.transform.position = new Vector3(1.2f, -13.5f, 60f);
         obstacle.AddComponent<MeshRenderer>();
         obstacle.AddComponent<BoxCollider>();
         obstacle.AddComponent<LevelObstacle>();
@@ -422,7 +423,6 @@ static class Scenes
         spinner.transform.position = new Vector3(6f, -4f, 20f);
         spinner.AddComponent<MeshRenderer>();
         spinner.AddComponent<Rotator>().rotate = true;
-        Road("TimedPiece", level.transform, new Vector3(20f, -10f, 60f), new Vector3(20f, -12f, 80f)).AddComponent<TimedToggleSpline>();
         var goal = Obj("Goal", level.transform);
         goal.tag = "LevelGoal";
         goal.transform.position = new Vector3(0f, -35f, 158f);

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 public class ChallengeTests
@@ -41,5 +42,15 @@ public class ChallengeTests
         var lost = new HostRun().Run(Play("11"));
         Assert.Equal("belrovio-skip2 lost", lost.State("level"));
         Assert.Equal("0/25", lost.State("levels completed"));
+    }
+
+    [Fact]
+    public void TheObstacleStopsTheBallAndTheTimedPieceDropsItWhileOff()
+    {
+        string[] Play(string wait, params string[] input) => new[] { "StagesPlayScene", "tap", "Levels", "wait", "0.5", "tap", "PlayLevel", "wait", wait, "tap", "Play" }.Concat(input).ToArray();
+        var hit = new HostRun().Run(Play("0.5", "wait", "2.8", "hold", "right", "0.1", "wait", "6", "show", "Player"));
+        Assert.Equal("level1 lost", hit.State("level"));
+        Assert.Contains("Player: active at (1.04, -13.13, 59.24)", hit.Output);
+        Assert.Equal("level1 lost", new HostRun().Run(Play("3", "steer", "20")).State("level"));
     }
 }
