@@ -237,7 +237,7 @@ public class ChallengeManager : MonoBehaviour {
 		u.unlockImage = Resources.Load<Sprite>("SkinsShopImages/" + u.resourceID);
 		if (u.unlockImage == null) {
 			Debug.Log("MISSING! Skin shop image not found in Resources/SkinsShopImages/" + u.ID + " - loading null instead");
-			u.unlockImage = Resources.Load("SkinsShopImages/Null") as Sprite;
+			u.unlockImage = Resources.Load<Sprite>("SkinsShopImages/Null");
 		}
 	}
 
@@ -501,6 +501,7 @@ public class ChallengeManager : MonoBehaviour {
 	/// building. Its Null type and reward also reach the warning and error branches below.
 	/// </summary>
 	void Start () {
+		unlocks.Clear();
 		emptyUnlock = new Unlockable("null", "null", 0, Unlockable.Challenge.Null, Unlockable.Reward.Null, false, false, false, false, string.Empty);
 		unlocks.Add(emptyUnlock);
 
@@ -844,7 +845,7 @@ public class ChallengeManager : MonoBehaviour {
 			}
 		}
 
-		return complete / unlocks.Count;
+		return complete / ballUnlockables.Count;
 	}
 	
 	public static float GetCompletePercentRoad() {
@@ -856,7 +857,7 @@ public class ChallengeManager : MonoBehaviour {
 			}
 		}
 
-		return complete / unlocks.Count;
+		return complete / roadUnlockables.Count;
 	}
 	
 	public static float GetCompletePercentGlass() {
@@ -868,7 +869,7 @@ public class ChallengeManager : MonoBehaviour {
 			}
 		}
 
-		return complete / unlocks.Count;
+		return complete / glassUnlockables.Count;
 	}
 
 	public static List<Unlockable> GetListOfShouldPopups() {

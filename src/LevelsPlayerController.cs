@@ -151,8 +151,7 @@ public class LevelsPlayerController : MonoBehaviour
             rb.velocity = Vector3.zero;
         }
         if (collision.other.tag == "Obstacle") {
-            LevelsGameManager.instance.MakeGameOver();
-            isAlive = false;
+            Kill();
             rb.velocity = Vector3.zero;
         }
 	}

@@ -71,7 +71,7 @@ public class SplineController : MonoBehaviour {
         foreach (SplineController sc in splineList) {
             sc.gameObject.GetComponent<MeshRenderer>().material = m;
             if (!ChallengeManager.IsCurrentRoadPremium()) {
-                sc.gameObject.GetComponent<MeshRenderer>().material.color = sc.mc.GetRoadColor(sc.splineNumber);
+                sc.gameObject.GetComponent<MeshRenderer>().material.color = sc.mc.GetRoadColor(Mathf.FloorToInt(sc.splineNumber/2f));
             }
         }
     }

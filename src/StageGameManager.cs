@@ -260,7 +260,7 @@ public class StageGameManager : MonoBehaviour
                 scorePopupText.gameObject.SetActive(true);
                 scorePopupText.text = "+1";
                 scoreSeq.Append(scorePopupText.transform.DOPunchScale(Vector3.one * 1.25f, 0.5f));
-                scoreSeq.Append(scorePopupText.transform.DOMove(perfectPopupStartPos + Vector3.up * 25f, 0.5f));
+                scoreSeq.Append(scorePopupText.transform.DOMove(scorePopupStartPos + Vector3.up * 25f, 0.5f));
                 scoreSeq.Append(scorePopupText.DOFade(0f, 0.25f));
                 scoreSeq.OnComplete(() =>
                 {
@@ -590,7 +590,6 @@ public class StageGameManager : MonoBehaviour
         // Only a win advances the saved stage, and Awake reads it to pick the difficulty of the
         // next load.
         DataManager.SetStage(stage + 1);
-        VoodooSauce.OnGameFinished(0f);
     }
 
     private void MakeChunkBatched()

@@ -74,6 +74,22 @@ public class RuleTests
     }
 
     [Fact]
+    public void EachKindsCompletionCountsItsOwnSkinsAndASecondManagerAddsNoneTwice()
+    {
+        var balls = ChallengeManager.GetBallUnlockables();
+        var roads = ChallengeManager.GetRoadUnlockables();
+        var gates = ChallengeManager.GetGlassUnlockables();
+        Assert.Equal(balls.Count(u => u.isUnlocked) / (float)balls.Count, ChallengeManager.GetCompletePercentBall());
+        Assert.Equal(roads.Count(u => u.isUnlocked) / (float)roads.Count, ChallengeManager.GetCompletePercentRoad());
+        Assert.Equal(gates.Count(u => u.isUnlocked) / (float)gates.Count, ChallengeManager.GetCompletePercentGlass());
+
+        new UnityEngine.GameObject("ChallengeManager").AddComponent<ChallengeManager>();
+        UnityEngine.EngineLoop.Frame();
+        Assert.Equal(balls.Count, ChallengeManager.GetBallUnlockables().Count);
+        Assert.Equal(roads.Count + gates.Count, ChallengeManager.GetRoadUnlockables().Count + ChallengeManager.GetGlassUnlockables().Count);
+    }
+
+    [Fact]
     public void LevelProgressIsSavedPerLevelAndAnUnknownIdIsTheNullLevel()
     {
         LevelManager.instance.CompleteLevel("level2");

@@ -9,6 +9,7 @@ public class StageTests
     {
         var run = new HostRun().Run("--seed", "3", "StagesPlayScene", "wait", "0.2", "tap", "Play", "steer", "60");
         Assert.Contains("Reported score and ended game", run.Output);
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(run.Output, "game finished"));
         Assert.Equal("1", run.State("stage"));
         Assert.Equal("1", run.State("games played"));
     }
