@@ -27,7 +27,7 @@ public class LocalizationTests
     [Fact]
     public void TheGameOverTextMeshAndTheLogoFollowTheLanguage()
     {
-        var run = new HostRun().Run("--language", "Japanese", "PlayScene", "wait", "0.2", "show", "Logo", "tap", "Play", "wait", "8", "show", "ScoreText");
+        var run = new HostRun().Run("--seed", "1", "--language", "Japanese", "PlayScene", "wait", "0.2", "show", "Logo", "tap", "Play", "wait", "8", "show", "ScoreText");
         Assert.Contains("ScoreText: ゲームオーバー (font Fonts/NotoSansCJKjp-Regular, material NotoFontMat-jap)", run.Output);
         Assert.Contains("sprite jap/logo", run.Output);
     }
