@@ -491,18 +491,18 @@ public class SkinMenuController : MonoBehaviour {
         if (menuGroup.gameObject.activeSelf) {
             // Start value in pixels; a button farther than 10000 from center is never chosen.
             float distanceToCenter = 10000;
-            SkinButton temp = null;
+            SkinButton closestButton = null;
 
             foreach (var button in skinButtons)
             {
                 float dist = Mathf.Abs(button.transform.position.x - (Screen.width/2));
                 if (dist < distanceToCenter) {
                     distanceToCenter = dist;
-                    temp = button;
+                    closestButton = button;
                 }
             }
 
-            if (temp != null && temp != selectedSkinButton) {
+            if (closestButton != null && closestButton != selectedSkinButton) {
                 if (selectedSkinButton != null) {
                     // Stops the 1.3 scale tween without completing it, so it cannot regrow the
                     // button after the reset.
@@ -510,7 +510,7 @@ public class SkinMenuController : MonoBehaviour {
                     selectedSkinButton.transform.localScale = Vector3.one;
                 }
                 
-                selectedSkinButton = temp;
+                selectedSkinButton = closestButton;
                 UpdateSelectedButton();
             }
         }

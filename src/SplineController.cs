@@ -266,24 +266,24 @@ public class SplineController : MonoBehaviour {
     /// </summary>
     public static Vector3 GetNextPoint(Vector3 currentPoint)
     {
-        int B = 0;
+        int splineIndex = 0;
         for (int i = splineList.Count - 1; i > LastIndex; i--) {
             if (currentPoint.y - .3f < splineList[i].sc.GetPoint(0, SplineComputer.Space.World).position.y) {
                 if (currentPoint.y - .3f > splineList[i].sc.GetPoint(splineList[i].sc.pointCount - 1, SplineComputer.Space.World).position.y) {
-                    B = i;
+                    splineIndex = i;
                     break;
                 }
             }
         }
 
-        double t = splineList[B].sc.Project(currentPoint, 3, 0, 1);
+        double t = splineList[splineIndex].sc.Project(currentPoint, 3, 0, 1);
 
         // Aims 0.025 of the spline ahead. Past 0.95 it jumps to point 2 of the next piece, which
         // must already be in splineList.
         if (t + 0.025 > 0.95) {
-            return splineList[B+1].sc.GetPoint(2, SplineComputer.Space.World).position;
+            return splineList[splineIndex+1].sc.GetPoint(2, SplineComputer.Space.World).position;
         } else {
-            return splineList[B].sc.EvaluatePosition(t + 0.025);
+            return splineList[splineIndex].sc.EvaluatePosition(t + 0.025);
         }
 
 
