@@ -279,7 +279,6 @@ public class StageGameManager : MonoBehaviour
     {
        
   
-        int g = DataManager.GetGamesPlayed();
 
 
         ChallengeManager.BeginRound();

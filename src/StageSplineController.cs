@@ -359,29 +359,28 @@ public class StageSplineController : MonoBehaviour {
     /// </summary>
     public static Vector3 GetNextPoint(Vector3 currentPoint)
     {
-        int tmpIndex = 0;
+        int splineIndex = 0;
         for (int i = splineList.Count-1; i > LastIndex; i--)
         {
             float VehicleY = currentPoint.y - 0.3f;
-            SplinePoint timmy = splineList[i].sc.GetPoint(0, SplineComputer.Space.World);
-            if (VehicleY < timmy.position.y)
+            SplinePoint startPoint = splineList[i].sc.GetPoint(0, SplineComputer.Space.World);
+            if (VehicleY < startPoint.position.y)
             {
-                float VehicleYpoint = currentPoint.y - 0.3f;
-                SplinePoint point = (SplinePoint)splineList[i].sc.GetPoint(splineList[i].sc.pointCount - 1, SplineComputer.Space.World);
-                if (VehicleYpoint > point.position.y)
+                SplinePoint endPoint = splineList[i].sc.GetPoint(splineList[i].sc.pointCount - 1, SplineComputer.Space.World);
+                if (VehicleY > endPoint.position.y)
                 {
-                    tmpIndex = i;
+                    splineIndex = i;
                     break;
                 }
             }
         }
-        double first = (double)splineList[tmpIndex].sc.Project(currentPoint, 3, 0, 1);
+        double t = splineList[splineIndex].sc.Project(currentPoint, 3, 0, 1);
 
         // Past 0.95 the target moves to point 2 of the following segment, which must exist.
-        if (first + 0.025 > 0.95)
-            return splineList[tmpIndex + 1].sc.GetPoint(2, SplineComputer.Space.World).position;
+        if (t + 0.025 > 0.95)
+            return splineList[splineIndex + 1].sc.GetPoint(2, SplineComputer.Space.World).position;
 
-        return splineList[tmpIndex].sc.EvaluatePosition(first + 0.025);
+        return splineList[splineIndex].sc.EvaluatePosition(t + 0.025);
     }
     private void DistributedSetGlass(double i)
     {
@@ -444,7 +443,7 @@ public class StageSplineController : MonoBehaviour {
                     int num = UnityEngine.Random.Range(3, 7);
                     for (int j = 0; j < num; j++)
                     {
-                        DistributeCoin(i+  ((float)num/2f)*.006f - j* .006f);
+                        DistributeCoin(i+  (num/2f)*.006f - j* .006f);
                     }
                 }
                 else
