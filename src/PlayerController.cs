@@ -96,10 +96,6 @@ public class PlayerController : MonoBehaviour {
         }
     }
 
-    public bool IsPlayerAlive() {
-        return isAlive;
-    }
-
     private void Kill() {
         if (!isAlive) { return; }
         isAlive = false;
